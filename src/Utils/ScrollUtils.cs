@@ -1,0 +1,23 @@
+using Microsoft.JSInterop;
+
+namespace QuaroZo.Client.Utils;
+
+public class ClientScrollUtil : IScrollUtil
+{
+    private IJSRuntime jm;
+
+    public ClientScrollUtil(IJSRuntime jsRuntime) => jm = jsRuntime;
+
+    /// <summary>
+    /// Requires a global JavaScript function named scrollToElement on the page.
+    /// </summary>
+    public async Task ScrollTo(string elementId) => await jm.InvokeVoidAsync("scrollToElement", elementId);
+}
+
+public class ServerScrollUtil : IScrollUtil
+{
+    /// <summary>
+    /// No browser during server rendering, so scrolling is a no-op.
+    /// </summary>
+    public Task ScrollTo(string elementId) => Task.CompletedTask;
+}
