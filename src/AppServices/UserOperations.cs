@@ -6,6 +6,13 @@ using static Kallax.Shared.UserAccountMutator;
 
 namespace QuaroZo.Client.AppServices
 {
+	public interface IUserOperations
+	{
+		public Task<Status> RegisterAsync(string username, string password, string email);
+		public Task<Status> RequestPasswordResetAsync(string username, string email);
+		public Task<Status> ResetPasswordAsync(string username, string newPassword, string recoveryCode);
+	}
+
 	public class UserOperations : IUserOperations, IAuthService
 	{
 		private readonly IAuthService authenticator;

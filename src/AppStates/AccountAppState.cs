@@ -6,6 +6,18 @@ using MudBlazor;
 
 namespace QuaroZo.Client.AppStates;
 
+public interface IAccountAppState
+{
+    public Task<User?> Self();
+    public Task<AccountSettings?> Settings();
+    public Task<IEnumerable<User>?> Friends();
+
+    public Task<AccountSettings?> UpdateAvatar(string avatarUrl);
+    public Task<AccountSettings?> UpdateSettings(AccountSettings updatedSettings);
+    public Task UpdatePassword(string prevPassword, string newPassword);
+    public Task DeleteAccountPermanently(string password);
+}
+
 /// <summary>
 /// Caches the signed-in user's profile, settings and friends, loaded on demand in a single Self
 /// request.

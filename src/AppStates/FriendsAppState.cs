@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Kallax.Shared;
+using Kallax.Shared.Interfaces;
 using Kallax.Shared.Model;
 using Kallax.Shared.Primitives;
 using QuaroZo.Client.Auth;
@@ -14,6 +15,17 @@ using QuaroZo.Client.DataStores;
 
 namespace QuaroZo.Client.AppStates
 {
+	public interface IFriendsAppState
+	{
+		public Task<IEnumerable<Friend>> FriendsAndRequest();
+		public Task<IEnumerable<Friend>> Search(string usernameQuery);
+		public Task AcceptFriendRequest(Friend friend);
+		public Task RejectFriendRequest(Friend friend);
+		public Task RevokeFriendRequest(Friend friend);
+		public Task AddFriend(Friend friend);
+		public Task RemoveFriend(Friend friend);
+	}
+
 	public class FriendsAppState : AppState, IFriendsAppState
 	{
 		private readonly AccountAppState accountAppState;

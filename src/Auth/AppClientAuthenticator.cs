@@ -10,6 +10,17 @@ using System.Security.Claims;
 namespace QuaroZo.Client.Auth;
 using static IdentityAuthenticator;    
 
+public interface IAuthService
+{
+    public Task<Status> LoginAsync(string username, string password);
+    public Task LogoutAsync();
+}
+
+public interface IAccessTokenProvider
+{
+    public Task<AccessToken?> GetAccessTokenSilently();
+}
+
 /// <summary>
 /// Holds sign-in state in memory and persists only the identity with its refresh token under
 /// "ixvovel-auth"; access tokens are never stored and are fetched again after a reload.

@@ -4,6 +4,15 @@ using Kallax.Shared.Model;
 
 namespace QuaroZo.Client.DataStores
 {
+    public interface IGameEntityStore
+    {
+        public Task<IEnumerable<GameEntity>> Get(Collection collection);
+        public Task<IGameEntity> Get(GameInstance instance);
+        public Task<IGameEntity> Get(GameInstanceRef instance);
+        public Task<IEnumerable<GameEntity>> Get(IEnumerable<GameInstance> keys);
+        public Task<IEnumerable<GameEntity>> Get(IEnumerable<GameInstanceRef> keys);
+    }
+
     /// <summary>
     /// Joins game metadata with owned instances; both lookups run concurrently.
     /// </summary>

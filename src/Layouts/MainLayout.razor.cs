@@ -65,7 +65,7 @@ namespace QuaroZo.Client.Layouts
         async Task<string> GetMyProfileLink()
         {
             var user = await AccountAppState.Self();
-            var v = Pelratia.Shared.Model.StableTextRef.StableTextIdentifier(Pelratia.Shared.Model.AnyRef<Pelratia.Shared.Model.User>.Create(user.Ref));
+            var v = Kallax.Shared.Model.StableTextRef.StableTextIdentifier(Kallax.Shared.Model.AnyRef<Kallax.Shared.Model.User>.Create(user.Ref));
 
             // The path has no leading slash, so the browser resolves it against the document base
             // address, like the other relative links here.

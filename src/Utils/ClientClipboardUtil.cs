@@ -3,6 +3,11 @@ namespace QuaroZo.Client.Utils;
 using Microsoft.JSInterop;
 using System.Threading.Tasks;
 
+public interface IClipboardUtil
+{
+    Task CopyTextToClipboard(string text);
+}
+
 /// <summary>
 /// Browser implementation backed by the Clipboard API.
 /// </summary>

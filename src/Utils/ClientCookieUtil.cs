@@ -4,6 +4,14 @@ using Microsoft.JSInterop;
 using System;
 using System.Threading.Tasks;
 
+public interface ICookieUtil
+{
+    Task SetCookie(string key, string value, int expirationDays);
+    Task<string?> GetCookie(string key);
+    Task ClearCookie(string key);
+    Task ClearCookies();
+}
+
 /// <summary>
 /// Browser implementation; every call goes to a page-defined cookieManager JavaScript object.
 /// </summary>

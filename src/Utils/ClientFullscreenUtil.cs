@@ -4,6 +4,12 @@ using Microsoft.JSInterop;
 using System;
 using System.Threading.Tasks;
 
+public interface IFullscreenUtil
+{
+    Task EnterFullscreen(string elementId);
+    Task ExitFullscreen();
+}
+
 /// <summary>
 /// Browser implementation needing page-defined enterFullscreen and exitFullscreen functions.
 /// </summary>

@@ -3,6 +3,11 @@ namespace QuaroZo.Client.Utils;
 using Microsoft.JSInterop;
 using System.Threading.Tasks;
 
+public interface ISaveFileUtil
+{
+    Task SaveFile(string fileName, string content);
+}
+
 /// <summary>
 /// Browser implementation; needs a page-defined saveTextFile JavaScript function.
 /// </summary>

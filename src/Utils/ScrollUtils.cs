@@ -2,6 +2,11 @@ using Microsoft.JSInterop;
 
 namespace QuaroZo.Client.Utils;
 
+public interface IScrollUtil
+{
+    Task ScrollTo(string elementId);
+}
+
 public class ClientScrollUtil : IScrollUtil
 {
     private IJSRuntime jm;

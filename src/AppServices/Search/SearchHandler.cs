@@ -9,6 +9,11 @@ using System.Web;
 
 namespace QuaroZo.Client.AppServices.Search;
 
+public interface ISearchHandler
+{
+    public Task<IEnumerable<GameMeta>> Search(SearchQuery query);
+}
+
 /// <summary>
 /// Resolves a SearchQuery against local collections, the game store and the local cache, topping up
 /// open searches from the server.
@@ -46,9 +51,8 @@ public class SearchHandler : ISearchHandler
             // holds it.
             excludedGames = query.ExcludedCollections.SelectMany(e => collectionDict[e.Identifier].Games).Select(e => e.MetaRef).ToHashSet();
 
-            // With exclusions, the Searchable flag is not applied to included games, unlike the
-            // branch below.
-            includedGames = query.IncludedCollections.SelectMany(e => collectionDict[e.Identifier].Games).DistinctBy(e => e.MetaRef).Where(e => !excludedGames.Contains(e.MetaRef));
+            // Only searchable games are included, as in the branch below.
+            includedGames = query.IncludedCollections.SelectMany(e => collectionDict[e.Identifier].Games).Where(e => e.Searchable).DistinctBy(e => e.MetaRef).Where(e => !excludedGames.Contains(e.MetaRef));
         }
         else if (!query.IsWildcardSearch)
         {

@@ -2,6 +2,11 @@ using Kallax.Shared.Model;
 
 namespace QuaroZo.Client.DataStores.Model
 {
+    public interface IGameEntity
+    {
+        public GameInstance Instance { get; }
+        public GameMeta Meta { get; }
+    }
 
     /// <summary>
     /// Pairs an owned game instance with its shared metadata; as a struct it is copied on

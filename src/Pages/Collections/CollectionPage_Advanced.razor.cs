@@ -196,7 +196,7 @@ namespace QuaroZo.Client.Pages.Collections
             }));
             builder.AddAttribute(85, "Columns", (RenderFragment)(columnsBuilder =>
             {
-                columnsBuilder.OpenComponent<SelectColumn<GameInstanceRef>>(86);
+                columnsBuilder.OpenComponent<SelectColumn<GameEntity>>(86);
                 columnsBuilder.CloseComponent();
 
                 // Each column type needs its own generic PropertyColumn instantiation. A column

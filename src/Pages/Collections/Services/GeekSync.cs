@@ -460,8 +460,8 @@ public class GeekSync
         }
 
 
-        // Deleted includes every ExternalRef 0 entry from the whole collection, not only
-        // BoardGameGeek-sourced ones, so they are removed as well.
+        // Deleted holds the BoardGameGeek imports missing from the export, legacy ones with
+        // ExternalRef 0 included; games added directly are never in it.
         var delete = diff.Deleted.Select(e => e.Instance).ToArray().AsReadOnly();
 
         await collectionAppState.RemoveInstances(delete);
@@ -479,7 +479,7 @@ public class GeekSync
         onComplete();
     }
 
-    static string PROXY_API = "https://corsproxy.io/?{0}";
+    public static string PROXY_API = "https://corsproxy.io/?{0}";
     static string COLLECTION_API = "https://boardgamegeek.com/xmlapi2/collection/?username={0}&subtype=boardgame&excludesubtype=boardgameexpansion&brief=1&ixvovel={1}";
 
     /// <summary>
@@ -541,6 +541,7 @@ public class GeekSync
 
         // build lookup
         var ixvovelInstancesLegacy = localGames
+          .Where(e => e.Instance.Source == Kallax.Shared.Model.Source.BoardGameGeek)
           .Where(e => e.Instance.ExternalRef == 0)
           .ToList();
 
@@ -548,7 +549,7 @@ public class GeekSync
 
         foreach (var kv in data.Item)
         {
-            if (ixvovelInstances.TryGetValue(kv.Collid, out GameEntity? kValue))
+            if (ixvovelInstances.TryGetValue(kv.Collid, out GameEntity kValue))
             {
                 result.NoChanges.Add(kValue);
                 // Removing the match means a repeated Collid in the export falls through to Added

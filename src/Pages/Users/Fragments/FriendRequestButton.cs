@@ -10,6 +10,15 @@ using MudBlazor;
 namespace QuaroZo.Client.Pages.Users.Fragments;
 
 /// <summary>
+/// The default is the full-width button with text.
+/// </summary>
+public enum FriendButtonVariant
+{
+    Button,
+    IconButton
+}
+
+/// <summary>
 /// Button that shows how the viewer relates to TargetUser and offers the matching action; its state
 /// is recomputed on each parameter change and after each action.
 /// </summary>
