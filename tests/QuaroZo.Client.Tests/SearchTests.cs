@@ -61,6 +61,7 @@ public class SearchTests
             Complexities = [Complexity.Heavy]
         }));
         Assert.Equal(["Wingspan"], await Search(new SearchQuery() with { IncludedCollections = [games], TitleQuery = "SPAN" }));
+        Assert.Equal(["Azul"], await Search(new SearchQuery() with { IncludedCollections = [games], PlayersBest = 2 }));
     }
 
     [Fact]

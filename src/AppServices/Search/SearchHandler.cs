@@ -116,6 +116,7 @@ public class SearchHandler : ISearchHandler
     private static IEnumerable<GameMeta> AsFilteredResult(IEnumerable<GameMeta> games, SearchQuery query)
     {
         return games.Where_IfNotNull(query.Players, g => g.Players.InRange(query.Players.Value))
+                    .Where_IfNotNull(query.PlayersBest, g => g.PlayersRecommended.InRange(query.PlayersBest.Value))
                     .Where_IfNotNull(query.Playtime, g => g.Playtime.InRange(query.Playtime.Value))
                     .Contains_IfNotNull(query.Complexities, g => g.Complexity)
                     .IsSubSet_IfNotEmpty(query.IncludedMechanics, g => g.Mechanics)
