@@ -230,6 +230,7 @@ public class AccountAppState : AppState, IAccountAppState
         
         // Clear our state on logout
         self = null;
+        settings = null;
         friends = null;
         return Task.CompletedTask;
     }

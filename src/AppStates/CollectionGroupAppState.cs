@@ -55,7 +55,8 @@ public class CollectionGroupAppState : AppState, ICollectionGroupAppState
         {
             await FetchData();
         }
-        return _groups.AsReadOnly();
+        // Empty while no fetch has succeeded; the next call fetches again.
+        return _groups?.AsReadOnly() ?? [];
     }
 
     public async Task DeleteGroup(Group group)
@@ -79,9 +80,9 @@ public class CollectionGroupAppState : AppState, ICollectionGroupAppState
 
             await mutatorClient.DeleteAsync(request);
             
-            // Removed locally only after the server delete returns. Matching uses the generated
-            // message's value equality.
-            this._groups.Remove(group);
+            // Removed locally only after the server delete returns, when a list is loaded.
+            // Matching uses the generated message's value equality.
+            this._groups?.Remove(group);
 
             RemovedNotification(group);
         }
@@ -117,8 +118,9 @@ public class CollectionGroupAppState : AppState, ICollectionGroupAppState
             
             var result = await mutatorClient.CreateAsync(request);
 
-            // Stores the group from the server reply, not the locally built one.
-            this._groups.Add(result.Value);
+            // Stores the group from the server reply, not the locally built one, when a list is
+            // loaded; else the next Groups call fetches it.
+            this._groups?.Add(result.Value);
 
             CreatedNotification(result.Value);
 

@@ -88,8 +88,8 @@ public class AppClientAuthenticator : AuthenticationStateProvider, IAuthService,
     
     public async Task<AccessToken?> GetAccessTokenSilently()
     {
-        // If we already have an access token
-        if (accessToken != null)
+        // If we already have an access token that the backend still accepts
+        if (accessToken?.Expires?.Ticks > DateTime.UtcNow.Ticks)
         {
             return this.accessToken;
         }

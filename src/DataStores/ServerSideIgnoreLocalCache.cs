@@ -35,9 +35,8 @@ namespace QuaroZo.Client.DataStores
 
         (IEnumerable<TValue>, IEnumerable<int>) ILocalCache<TValue>.Get(IEnumerable<int> keys)
         {
-            // Returns no misses at all, so a CachedDataStore.Get over many keys returns an empty
-            // array without calling the proxy.
-            return ([], []);
+            // Every key is a miss, so a CachedDataStore.Get over many keys asks the proxy for all.
+            return ([], keys);
         }
 
         bool ILocalCache<TValue>.TryGetValue(int key, out TValue? value)

@@ -23,9 +23,10 @@ namespace QuaroZo.Client.Fragments
 
         private readonly string _identifier = Guid.NewGuid().ToString("n");
 
-        protected override async Task OnAfterRenderAsync(bool _)
+        protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            await JS.InvokeVoidAsync("attachFocusHandler", _identifier);
+            if (firstRender)
+                await JS.InvokeVoidAsync("attachFocusHandler", _identifier);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder __builder)

@@ -14,14 +14,15 @@ namespace QuaroZo.Client.Fragments
         private readonly string _identifier = Guid.NewGuid().ToString("n");
 
         /// <summary>
-        /// Runs after every render, not just the first, so the wheel handler is attached again on
-        /// each re-render.
+        /// Attaches the wheel handler after the first render only, as the element stays the same
+        /// on re-renders.
         /// </summary>
-        protected override async Task OnAfterRenderAsync(bool _)
+        protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             // attachFocusHandler is defined by the script block this component renders, so it must
             // exist in the DOM before this call.
-            await JS.InvokeVoidAsync("attachFocusHandler", _identifier);
+            if (firstRender)
+                await JS.InvokeVoidAsync("attachFocusHandler", _identifier);
         }
 
         /// <summary>

@@ -67,11 +67,12 @@ public partial class ClientRender_FormLayout : LayoutComponentBase, IAsyncDispos
 
     public async ValueTask DisposeAsync()
     {
+        Dispose();
         await BrowserViewportService.UnsubscribeAsync(this);
     }
 
     /// <summary>
-    /// Not part of IAsyncDisposable, so the framework calls only DisposeAsync.
+    /// Not part of IAsyncDisposable; the framework calls only DisposeAsync, which calls this.
     /// </summary>
     public void Dispose()
     {

@@ -38,24 +38,24 @@ namespace QuaroZo.Client.Pages
         }
 
         /// <summary>
-        /// Adds only non-blank fields to the query, trimmed, with '?' before the first and '&amp;'
-        /// before the second. For example, " ann " and "x" give "register?u=ann&amp;bgg=x", only
-        /// "x" gives "register?bgg=x", and both blank give "register".
+        /// Adds only non-blank fields to the query, trimmed and escaped, with '?' before the first
+        /// and '&amp;' before the second. For example, " ann " and "x" give
+        /// "register?u=ann&amp;bgg=x", only "x" gives "register?bgg=x", and both blank give "register".
         /// </summary>
         private void OnRegister()
         {
             string uri = "register";
             if (!string.IsNullOrWhiteSpace(Username))
             {
-                uri += $"?u={Username.Trim()}";
+                uri += $"?u={Uri.EscapeDataString(Username.Trim())}";
                 if (!string.IsNullOrWhiteSpace(BoardGameGeekUsername))
                 {
-                    uri += $"&bgg={BoardGameGeekUsername.Trim()}";
+                    uri += $"&bgg={Uri.EscapeDataString(BoardGameGeekUsername.Trim())}";
                 }
             }
             else if (!string.IsNullOrWhiteSpace(BoardGameGeekUsername))
             {
-                uri += $"?bgg={BoardGameGeekUsername.Trim()}";
+                uri += $"?bgg={Uri.EscapeDataString(BoardGameGeekUsername.Trim())}";
             }
             // The relative "register" resolves against the app's base URI. With forceLoad false,
             // navigation stays in the client-side router with no full page reload.

@@ -1,5 +1,6 @@
 // Stand-in for the site's sign-in service: checks the hashed password and hands out tokens.
 using Grpc.Core;
+using Kallax.Shared.Primitives;
 using QuaroZo.Auth;
 
 namespace StubBackend;
@@ -57,6 +58,8 @@ public class IdentityService(Store store) : IdentityAuthenticator.IdentityAuthen
     {
         var value = Guid.NewGuid().ToString("N");
         store.AccessTokens[value] = account.User.Ref;
-        return new AccessToken { Value = value };
+        // Refused once its lifetime has passed, when the client must get a new one.
+        _ = Task.Delay(store.AccessTokenLifetime).ContinueWith(_ => { lock (store) store.AccessTokens.Remove(value); });
+        return new AccessToken { Value = value, Expires = TimestampUtc.FromDateTimeUTC(DateTime.UtcNow + store.AccessTokenLifetime) };
     }
 }

@@ -5,7 +5,9 @@ using StubBackend;
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddGrpc();
-builder.Services.AddSingleton(Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+store.AccessTokenLifetime = builder.Configuration.GetValue("AccessTokenLifetime", store.AccessTokenLifetime);
+builder.Services.AddSingleton(store);
 builder.Services.AddCors(o => o.AddDefaultPolicy(p => p
     .AllowAnyOrigin()
     .AllowAnyHeader()

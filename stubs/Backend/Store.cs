@@ -44,6 +44,7 @@ public class Store
     public HashSet<string> PreparedExports { get; } = new(StringComparer.OrdinalIgnoreCase);
     public Dictionary<string, int> RefreshTokens { get; } = [];
     public Dictionary<string, int> AccessTokens { get; } = [];
+    public TimeSpan AccessTokenLifetime { get; set; } = TimeSpan.FromMinutes(15);
 
     private int lastRef = 1000;
 

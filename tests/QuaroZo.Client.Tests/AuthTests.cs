@@ -1,5 +1,6 @@
 using Bunit;
 using Grpc.Core;
+using Kallax.Shared;
 using Microsoft.Extensions.Configuration;
 using QuaroZo.Client.AppStates;
 using QuaroZo.Client.Auth;
@@ -43,6 +44,7 @@ public class AuthTests
         var services = new Services();
         await services.Get<IAuthService>().LoginAsync("bob", "bob-password");
         await Services.Until(() => Task.FromResult(AppState.IsAuthenticated));
+        Assert.NotNull(await services.Get<IAccountAppState>().Settings());
 
         await services.Get<IAuthService>().LogoutAsync();
 
@@ -50,6 +52,23 @@ public class AuthTests
         Assert.Equal("QuaroZoAccess", services.Context.JSInterop.VerifyInvoke("cookieManager.clearCookie").Arguments[0]);
         await Services.Until(() => Task.FromResult(!AppState.IsAuthenticated));
         Assert.Null(await services.Get<IAccessTokenProvider>().GetAccessTokenSilently());
+        Assert.Null(await services.Get<IAccountAppState>().Settings());
+    }
+
+    /// <summary>
+    /// The tests' backend gives access tokens a lifetime of a few seconds.
+    /// </summary>
+    [Fact]
+    public async Task ExpiredAccessTokenIsRenewed()
+    {
+        var services = Services.SignIn("bob", "bob-password");
+        var tokens = services.Get<IAccessTokenProvider>();
+        var first = (await tokens.GetAccessTokenSilently())!;
+
+        await Task.Delay(TimeSpan.FromTicks(first.Expires.Ticks - DateTime.UtcNow.Ticks) + TimeSpan.FromMilliseconds(200));
+
+        Assert.Equal("bob", (await services.Get<UserAccountAccessor.UserAccountAccessorClient>().SelfAsync(new())).Settings.Username);
+        Assert.NotEqual(first.Value, (await tokens.GetAccessTokenSilently())!.Value);
     }
 
     [Fact]

@@ -22,6 +22,8 @@ public class CollectionTableTests(Stack stack) : BrowserTest(stack)
         var rows = Until(() => Rows() is { Count: 2 } r ? r : null);
         Assert.StartsWith("Pandemic 2 4 45 45 Medium", rows[0].Replace("\n", " "));
         Assert.StartsWith("Agricola 1 5 30 150 Heavy", rows[1].Replace("\n", " "));
+        // Each row can be selected.
+        Assert.Equal(2, Browser.FindElements(By.CssSelector("#data_grid tbody tr input[type=checkbox]")).Count);
     }
 
     [Fact]

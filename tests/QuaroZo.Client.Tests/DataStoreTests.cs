@@ -1,5 +1,6 @@
 using Kallax.Shared.Interfaces;
 using Kallax.Shared.Model;
+using Microsoft.Extensions.DependencyInjection;
 using QuaroZo.Client.DataStores;
 
 namespace QuaroZo.Client.Tests;
@@ -37,5 +38,8 @@ public class DataStoreTests
         Assert.True(cache.TryGetValue(2, out _));
         Assert.Null(await services.Get<IDataStore<Tag>>().Get(999));
         Assert.False(cache.TryGetValue(999, out _));
+
+        var uncached = new CachedDataStore<Tag>(services.Context.Services.GetRequiredKeyedService<IDataStore<Tag>>("proxy"), new ServerSideIgnoreLocalCache<Tag>());
+        Assert.Equal([1, 2], (await uncached.Get([1, 2])).Select(e => e.Ref));
     }
 }

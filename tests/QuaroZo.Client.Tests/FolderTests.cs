@@ -1,5 +1,8 @@
 using Bunit;
+using Grpc.Net.Client;
+using Kallax.Shared;
 using Kallax.Shared.Model;
+using Microsoft.Extensions.Logging.Abstractions;
 using MudBlazor;
 using QuaroZo.Client.AppStates;
 using QuaroZo.Client.Pages.Collections.Components;
@@ -29,6 +32,23 @@ public class FolderTests
 
         await folders.DeleteGroup(created);
         Assert.Empty(await folders.Groups());
+        Assert.Empty(await Services.SignIn(username, "password-1").Get<ICollectionGroupAppState>().Groups());
+    }
+
+    [Fact]
+    public async Task FailedFetchLeavesTheListEmptyAndChangesStillReachTheBackend()
+    {
+        var (services, username) = await Services.NewUser();
+        // Only the folder list can't be had, as when the backend drops that one call.
+        var unreachable = new GroupAccessor.GroupAccessorClient(GrpcChannel.ForAddress("https://localhost:7199"));
+        var folders = new CollectionGroupAppState(NullLogger<CollectionGroupAppState>.Instance, services.Get<ISnackbar>(),
+            unreachable, services.Get<GroupMutator.GroupMutatorClient>(), services.Get<IAccountAppState>());
+
+        Assert.Empty(await folders.Groups());
+        var created = await folders.CreateGroup("Board nights", "", true);
+        Assert.Equal([created], await Services.SignIn(username, "password-1").Get<ICollectionGroupAppState>().Groups());
+
+        await folders.DeleteGroup(created);
         Assert.Empty(await Services.SignIn(username, "password-1").Get<ICollectionGroupAppState>().Groups());
     }
 

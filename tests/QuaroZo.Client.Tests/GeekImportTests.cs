@@ -1,6 +1,9 @@
 using Kallax.Shared.Model;
+using MudBlazor;
 using OpenQA.Selenium;
 using QuaroZo.Client.AppStates;
+using QuaroZo.Client.DataStores;
+using QuaroZo.Client.Pages.Collections.Services;
 
 namespace QuaroZo.Client.Tests;
 
@@ -60,6 +63,22 @@ public class GeekImportTests(Stack stack) : BrowserTest(stack)
         var game = Assert.Single(again.Get<ICollectionAppState>().Instances().Result!);
         Assert.Equal(("Agricola", 6001), (game.Meta.Title, game.Instance.ExternalRef));
         Assert.Equal("bob_bgg", again.Get<IAccountAppState>().Settings().Result!.BggUsername);
+    }
+
+    [Fact]
+    public async Task FailedCallEndsTheApplyAtItsStepWithTheError()
+    {
+        var (services, _) = await Services.NewUser();
+        var collection = services.Get<ICollectionAppState>();
+        var game = (await collection.CreateInstance((await services.Get<IDataStore<GameMeta>>().Get(1))!))!.Value;
+        // Gone before the apply, as when another tab applied first.
+        await collection.RemoveInstance(game.Instance);
+
+        var steps = services.Get<GeekSync>().TriggerResolve(new GeekSync.Differences { Deleted = [game] }, () => { }, () => { });
+
+        await Services.Until(() => Task.FromResult(steps[2].Severity == Severity.Error));
+        Assert.False(steps[2].Running);
+        Assert.Contains("That game is not in the collection", steps[2].Message);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public sealed class Stack : IAsyncLifetime
         }
 
         var clientOutput = new StringBuilder();
-        processes.Add(Start("stubs/Backend", backendOutput));
+        processes.Add(Start("stubs/Backend", backendOutput, "-- --AccessTokenLifetime 00:00:05"));
         processes.Add(Start("src", clientOutput));
         await WaitUntilUp(Backend, processes[0], backendOutput);
         await WaitUntilUp(Client, processes[1], clientOutput);
@@ -53,9 +53,9 @@ public sealed class Stack : IAsyncLifetime
         return Task.CompletedTask;
     }
 
-    private static Process Start(string project, StringBuilder output)
+    private static Process Start(string project, StringBuilder output, string arguments = "")
     {
-        var process = Process.Start(new ProcessStartInfo("dotnet", $"run --no-build --project {project}")
+        var process = Process.Start(new ProcessStartInfo("dotnet", $"run --no-build --project {project} {arguments}")
         {
             WorkingDirectory = Root,
             RedirectStandardOutput = true,

@@ -566,7 +566,7 @@ namespace QuaroZo.Client.Pages.Collections
                 // Each value goes through ToString, so enums export as their member name and
                 // DateOnly uses the current culture's format. A null result becomes an empty
                 // string, which EscapeCsvField leaves empty.
-                return this.selectorFunc(entity).ToString() ?? string.Empty;
+                return this.selectorFunc(entity)?.ToString() ?? string.Empty;
             }
         }
     }

@@ -170,7 +170,7 @@ public class CollectionSyncPage : ComponentBase
     {
         // update settings if needed..
         var settings = await accountAppState.Settings();
-        if (settings.BggUsername != bgg_username)
+        if (settings != null && settings.BggUsername != bgg_username)
         {
             settings.BggUsername = bgg_username;
             await accountAppState.UpdateSettings(settings);

@@ -75,9 +75,9 @@ public partial class SettingsPage : ComponentBase
         }
         return AvatarSrc == settings.ProfileImage;
     }
-    public void OnAvatarRandomize()
+    public async Task OnAvatarRandomize()
     {
-        AvatarBuilder?.Randomize();
+        await (AvatarBuilder?.Randomize() ?? Task.CompletedTask);
     }
     public async Task OnAvatarSubmit()
     {

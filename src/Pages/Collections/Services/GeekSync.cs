@@ -226,10 +226,10 @@ public class GeekSync
 
             var ixvovelData = await collectionAppState.Instances();
 
-            // This returns without calling onComplete, unlike the other failure paths.
             if (ixvovelData == null)
             {
                 SetSatusForTaskError("Could not download your collection. Check connection and try again.");
+                onComplete(null);
                 return;
             }
 
@@ -375,7 +375,22 @@ public class GeekSync
         });
 
         var statusTracker = list;
-        _ = Task.Run(async () => await ResolveChanges(statusTracker, diff, onStateChange, onComplete));
+        _ = Task.Run(async () =>
+        {
+            try
+            {
+                await ResolveChanges(statusTracker, diff, onStateChange, onComplete);
+            }
+            catch (Exception e)
+            {
+                // The step under way when a call fails shows the error, and the run ends there.
+                var step = statusTracker.First(s => s.Running);
+                step.Running = false;
+                step.Severity = Severity.Error;
+                step.Message = e.Message;
+                onStateChange();
+            }
+        });
         return statusTracker;
     }
 

@@ -23,11 +23,11 @@ public partial class AvatarBuilderComponent
 
     private string endpoint = "https://api.dicebear.com/9.x/{0}/svg?{1}";
 
-    protected override void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         // Runs before filling the previews so the style read from Avatar keeps its own settings
         // and is not randomized.
-        DestructUrl(Avatar);
+        await DestructUrl(Avatar);
         foreach (var style in AvatarUtil.Styles)
         {
             if (!avatars.ContainsKey(style))
@@ -46,7 +46,7 @@ public partial class AvatarBuilderComponent
 
         // Reloads the selected style's random URL into the parameters so the choice tabs match the
         // new picture.
-        DestructUrl(avatars[selectedStyle]);
+        await DestructUrl(avatars[selectedStyle]);
 
         Avatar = GenerateAvatarUrl(selectedStyle, parameters.Values);
         await AvatarChanged.InvokeAsync(Avatar);

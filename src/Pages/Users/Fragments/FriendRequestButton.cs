@@ -177,8 +177,8 @@ public class FriendRequestButton : ComponentBase
         await FriendsState.AddFriend(friendRequest);
 
         Snackbar.Add("Friend request is on it's way", Severity.Success);
-        // MatchingFriendLink is not updated after sending, so this keeps the previous state until
-        // parameters are set again.
+        // The sent request becomes the link, so the state follows its new status.
+        MatchingFriendLink = friendRequest;
         UiState = await UpdateState();
     }
 
