@@ -38,10 +38,10 @@ namespace QuaroZo.Client.AppServices
 		{
 			// The password is sent hex-hashed, the same form login uses. Email is set only when
 			// given, so a null is never assigned to the request.
-			UserAccountMutator_RegisterRequest ccsignup = email != null ? new UserAccountMutator_RegisterRequest { Username = username, Password = AppClientAuthenticator.HexHash(password), Email = email } : new UserAccountMutator_RegisterRequest { Username = username, Password = AppClientAuthenticator.HexHash(password) };
+			UserAccountMutator_RegisterRequest request = email != null ? new UserAccountMutator_RegisterRequest { Username = username, Password = AppClientAuthenticator.HexHash(password), Email = email } : new UserAccountMutator_RegisterRequest { Username = username, Password = AppClientAuthenticator.HexHash(password) };
 			try
 			{
-				await userAccountClient.RegisterAsync(ccsignup);
+				await userAccountClient.RegisterAsync(request);
 				return Status.DefaultSuccess;
 			}
 			catch (RpcException e)
@@ -73,10 +73,10 @@ namespace QuaroZo.Client.AppServices
 		public async Task<Status> ResetPasswordAsync(string username, string newPassword, string recoveryCode)
 		{
 			// The new password is hashed the same way as at registration so later logins match.
-			UserAccountMutator_ResetPasswordRequest ccconfirm = new UserAccountMutator_ResetPasswordRequest { Username = username, Password = AppClientAuthenticator.HexHash(newPassword), RecoveryCode = recoveryCode };
+			UserAccountMutator_ResetPasswordRequest request = new UserAccountMutator_ResetPasswordRequest { Username = username, Password = AppClientAuthenticator.HexHash(newPassword), RecoveryCode = recoveryCode };
 			try
 			{
-				await userAccountClient.ResetPasswordAsync(ccconfirm);
+				await userAccountClient.ResetPasswordAsync(request);
 				return Status.DefaultSuccess;
 			}
 			catch (RpcException e)

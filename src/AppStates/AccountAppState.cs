@@ -98,7 +98,7 @@ public class AccountAppState : AppState, IAccountAppState
             
             var request = new UserAccountMutator_UpdateRequest() { Settings = updatedSettings };
             await clientWrite.UpdateAsync(request);
-            UpdatedAvatar();
+            UpdatedAvatarNotification();
 
             // The in-memory user mirrors the new image so views update without refetching.
             self.Image = updatedSettings.ProfileImage;
@@ -235,7 +235,7 @@ public class AccountAppState : AppState, IAccountAppState
         return Task.CompletedTask;
     }
 
-    private void UpdatedAvatar()
+    private void UpdatedAvatarNotification()
     {
         snackbar.Add("Looking sharp!", Severity.Success);
     }

@@ -21,7 +21,7 @@ public interface ICollectionAppState
     public Task<IReadOnlyCollection<GameEntity>?> Instances();
 
     public Task<GameEntity?> ImportInstance(BGGThing thing);
-    public Task<IEnumerable<GameEntity>> ImportInstances(IReadOnlyCollection<BGGThing> thing);
+    public Task<IEnumerable<GameEntity>> ImportInstances(IReadOnlyCollection<BGGThing> things);
 
 
     public Task<GameEntity?> CreateInstance(GameMeta meta);
@@ -346,9 +346,9 @@ public class CollectionAppState : AppState, ICollectionAppState
             // Refs whose instance is not in the update set keep their Searchable value.
             foreach (var reference in this._collection.Games)
             {
-                if (updateLookup.TryGetValue(reference.InstanceRef, out var entityRef))
+                if (updateLookup.TryGetValue(reference.InstanceRef, out var searchable))
                 {
-                    reference.Searchable = entityRef;
+                    reference.Searchable = searchable;
                 }
             }
 

@@ -32,15 +32,15 @@ public class ProxyGameMetaStore : IDataStore<GameMeta>
         
         // The result is sized from what the server returned, not from the keys asked for, so
         // unknown keys shrink it and order follows the reply.
-        var populatedKeyList = new GameMeta[response.Count];
+        var convertedResult = new GameMeta[response.Count];
         var i = 0;
         
-        foreach (var instance in response)
+        foreach (var item in response)
         {
-            populatedKeyList[i] = instance;
+            convertedResult[i] = item;
             i++;
         }
         
-        return populatedKeyList;
+        return convertedResult;
     }
 }

@@ -27,15 +27,15 @@ public class ProxyPublicProfileStore : IDataStore<PublicUserProfile>
         
         // Length follows the reply: asking for three keys where one is unknown yields two entries,
         // in the server's order.
-        var populatedKeyList = new PublicUserProfile[response.Count];
+        var convertedResult = new PublicUserProfile[response.Count];
         var i = 0;
         
-        foreach (var instance in response)
+        foreach (var item in response)
         {
-            populatedKeyList[i] = instance;
+            convertedResult[i] = item;
             i++;
         }
         
-        return populatedKeyList;
+        return convertedResult;
     }
 }

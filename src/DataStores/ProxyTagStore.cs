@@ -29,15 +29,15 @@ public class ProxyTagStore : IDataStore<Tag>
         
         // Sized from the reply, so missing keys are dropped and indexes need not match the
         // requested keys.
-        var populatedKeyList = new Tag[response.Count];
+        var convertedResult = new Tag[response.Count];
         var i = 0;
         
-        foreach (var instance in response)
+        foreach (var item in response)
         {
-            populatedKeyList[i] = instance;
+            convertedResult[i] = item;
             i++;
         }
         
-        return populatedKeyList;
+        return convertedResult;
     }
 }

@@ -29,15 +29,15 @@ public class ProxyUserStore : IDataStore<User>
         
         // Sized from the reply; callers must not assume one entry per requested key or the same
         // order.
-        var populatedKeyList = new User[response.Count];
+        var convertedResult = new User[response.Count];
         var i = 0;
         
-        foreach (var instance in response)
+        foreach (var item in response)
         {
-            populatedKeyList[i] = instance;
+            convertedResult[i] = item;
             i++;
         }
         
-        return populatedKeyList;
+        return convertedResult;
     }
 }

@@ -65,11 +65,11 @@ namespace QuaroZo.Client.Layouts
         async Task<string> GetMyProfileLink()
         {
             var user = await AccountAppState.Self();
-            var v = Kallax.Shared.Model.StableTextRef.StableTextIdentifier(Kallax.Shared.Model.AnyRef<Kallax.Shared.Model.User>.Create(user.Ref));
+            var identifier = Kallax.Shared.Model.StableTextRef.StableTextIdentifier(Kallax.Shared.Model.AnyRef<Kallax.Shared.Model.User>.Create(user.Ref));
 
             // The path has no leading slash, so the browser resolves it against the document base
             // address, like the other relative links here.
-            return $"user/{v}";
+            return $"user/{identifier}";
         }
 
         /// <summary>

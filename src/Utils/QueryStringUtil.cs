@@ -6,9 +6,9 @@ namespace QuaroZo.Client.Utils;
 
 public static class QueryStringUtil
 {
-    public static string ToUrlSafeBase64(this ByteString base64)
+    public static string ToUrlSafeBase64(this ByteString bytes)
     {
-        string urlSafe = base64.ToBase64();
+        string urlSafe = bytes.ToBase64();
 
         // Swaps the two URL-reserved characters and drops padding, e.g. "ab+/==" becomes "ab-_".
         urlSafe = urlSafe.Replace("+", "-").Replace("/", "_").TrimEnd('=');

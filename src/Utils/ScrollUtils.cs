@@ -9,14 +9,14 @@ public interface IScrollUtil
 
 public class ClientScrollUtil : IScrollUtil
 {
-    private IJSRuntime jm;
+    private IJSRuntime jsRuntime;
 
-    public ClientScrollUtil(IJSRuntime jsRuntime) => jm = jsRuntime;
+    public ClientScrollUtil(IJSRuntime jsRuntime) => this.jsRuntime = jsRuntime;
 
     /// <summary>
     /// Requires a global JavaScript function named scrollToElement on the page.
     /// </summary>
-    public async Task ScrollTo(string elementId) => await jm.InvokeVoidAsync("scrollToElement", elementId);
+    public async Task ScrollTo(string elementId) => await jsRuntime.InvokeVoidAsync("scrollToElement", elementId);
 }
 
 public class ServerScrollUtil : IScrollUtil

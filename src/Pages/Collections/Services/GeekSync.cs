@@ -303,17 +303,17 @@ public class GeekSync
 
             var differences = Compare(ixvovelData, bggData);
 
-            var differentLength = differences.Added.Count;
-            var differentDeleted = differences.Deleted.Count;
-            var differentItem = differences.NoChanges.Count;
+            var addedCount = differences.Added.Count;
+            var deletedCount = differences.Deleted.Count;
+            var unchangedCount = differences.NoChanges.Count;
 
             bool proceed;
 
             // If nothing is added or deleted, the step ends as a warning or info and proceed is
             // false, so onComplete gets null.
-            if (differentLength == 0 && differentDeleted == 0)
+            if (addedCount == 0 && deletedCount == 0)
             {
-                if (differentItem == 0)
+                if (unchangedCount == 0)
                 {
                     proceed = SetSatusForTaskWarning($"Found no changes.");
                 }
@@ -324,9 +324,9 @@ public class GeekSync
             }
             else
             {
-                if (differentDeleted == 0)
+                if (deletedCount == 0)
                     proceed = await SetSatusForTask(message: $"Found {differences.Added.Count} game(s) that can be added to Kallax!");
-                else if (differentLength == 0)
+                else if (addedCount == 0)
                     proceed = await SetSatusForTask(message: $"{differences.Deleted.Count} game(s) have been removed from your BoardGameGeek collection");
                 else
                     proceed = await SetSatusForTask(message: $"Found {differences.Added.Count} game(s) to add, {differences.Deleted.Count} game(s) to remove");
@@ -562,18 +562,18 @@ public class GeekSync
 
         var result = new Differences();
 
-        foreach (var kv in data.Item)
+        foreach (var thing in data.Item)
         {
-            if (ixvovelInstances.TryGetValue(kv.Collid, out GameEntity kValue))
+            if (ixvovelInstances.TryGetValue(thing.Collid, out GameEntity match))
             {
-                result.NoChanges.Add(kValue);
+                result.NoChanges.Add(match);
                 // Removing the match means a repeated Collid in the export falls through to Added
                 // the second time.
-                ixvovelInstances.Remove(kv.Collid);
+                ixvovelInstances.Remove(thing.Collid);
             }
             else
             {
-                result.Added.Add(kv);
+                result.Added.Add(thing);
             }
         }
 

@@ -138,8 +138,8 @@ public partial class AvatarBuilderComponent
                 var optionParameters = style.Options.ToDictionarySafe(e => e.QueryParameter);
 
                 // Throws when the URL has no '?'.
-                var paramaters = url.Split('?').Skip(1).First().Split('&'); // Urls cant start with a query parameter
-                foreach (var keyValue in paramaters)
+                var keyValues = url.Split('?').Skip(1).First().Split('&'); // Urls cant start with a query parameter
+                foreach (var keyValue in keyValues)
                 {
                     var key = keyValue.Split('=').First();
                     if (optionParameters.TryGetValue(key, out var option))
