@@ -198,12 +198,8 @@ public class AccountAppState : AppState, IAccountAppState
             self = response.Self;
             settings = response.Settings;
 
-            var x = response.Friends;
             // Copied into a List so callers can add, remove and filter it.
-            var tmp = new List<Friend>(x.Count);
-            tmp.AddRange(x);
-
-            friends = tmp;
+            friends = new List<Friend>(response.Friends);
         }
         catch (RpcException e)
         {

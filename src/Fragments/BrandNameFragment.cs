@@ -44,17 +44,17 @@ namespace QuaroZo.Client.Fragments
             __builder.OpenComponent<MudStack>(0);
             __builder.AddAttribute(1, "ChildContent", (RenderFragment)((__builder2) => {
                 __builder2.OpenComponent<MudStack>(2);
-                __builder2.AddComponentParameter(3, "Row", (object?)true);
-                __builder2.AddComponentParameter(4, "AlignItems", (object?)(AlignItems.Center));
-                __builder2.AddComponentParameter(5, "Class", (object?)Class);
-                __builder2.AddComponentParameter(6, "Style", (object?)Style);
+                __builder2.AddComponentParameter(3, "Row", true);
+                __builder2.AddComponentParameter(4, "AlignItems", AlignItems.Center);
+                __builder2.AddComponentParameter(5, "Class", Class);
+                __builder2.AddComponentParameter(6, "Style", Style);
                 __builder2.AddAttribute(7, "ChildContent", (RenderFragment)((__builder3) => {
                     if (ShowLogo)
                     {
                         __builder3.OpenElement(8, "img");
                         __builder3.AddAttribute(9, "src", "image/logo/dice_2x.png");
                         // Only the height is fixed; width auto keeps the image's aspect ratio.
-                        __builder3.AddAttribute(10, "style", (string?)($"height:{LogoHeight(Variant)}px; width:auto"));
+                        __builder3.AddAttribute(10, "style", $"height:{LogoHeight(Variant)}px; width:auto");
                         __builder3.AddAttribute(11, "class", "mr-n1");
                         // The brand name doubles as alt text so the logo is described when the
                         // image fails or is read aloud.
@@ -62,7 +62,7 @@ namespace QuaroZo.Client.Fragments
                         __builder3.CloseElement();
                     }
                     __builder3.OpenComponent<MudText>(13);
-                    __builder3.AddComponentParameter(14, "Typo", (object?)(GetTypography(Variant)));
+                    __builder3.AddComponentParameter(14, "Typo", GetTypography(Variant));
                     __builder3.AddAttribute(15, "ChildContent", (RenderFragment)((__builder4) => {
                         __builder4.OpenElement(16, "b");
                         __builder4.AddContent(17, Name);
@@ -82,7 +82,7 @@ namespace QuaroZo.Client.Fragments
                 if (ShowSlogan)
                 {
                     __builder2.OpenComponent<MudText>(21);
-                    __builder2.AddComponentParameter(22, "Typo", (object?)Typo.body2);
+                    __builder2.AddComponentParameter(22, "Typo", Typo.body2);
                     __builder2.AddAttribute(23, "ChildContent", (RenderFragment)((__builder3) => {
                         __builder3.AddContent(24, Slogan);
                     }

@@ -13,9 +13,9 @@ namespace QuaroZo.Client.Layouts
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<MudThemeProvider>(0);
-            __builder.AddComponentParameter(1, "Theme", (object?)QuaroZo.Themes.GlobalTheme.Current);
+            __builder.AddComponentParameter(1, "Theme", QuaroZo.Themes.GlobalTheme.Current);
             // Light mode is fixed here; the theme's dark palette is never selected by this layout.
-            __builder.AddComponentParameter(2, "IsDarkMode", (object?)false);
+            __builder.AddComponentParameter(2, "IsDarkMode", false);
             __builder.CloseComponent();
             __builder.AddMarkupContent(3, "\r\n");
             __builder.OpenComponent<MudPopoverProvider>(4);
@@ -24,12 +24,12 @@ namespace QuaroZo.Client.Layouts
             // Every dialog defaults to full width up to the medium breakpoint, centred, with a
             // close button; clicking the backdrop does not dismiss it.
             __builder.OpenComponent<MudDialogProvider>(6);
-            __builder.AddComponentParameter(7, "FullWidth", (object?)(System.Nullable<bool>)true);
-            __builder.AddComponentParameter(8, "MaxWidth", (object?)(System.Nullable<global::MudBlazor.MaxWidth>)MaxWidth.Medium);
-            __builder.AddComponentParameter(9, "BackdropClick", (object?)(System.Nullable<bool>)false);
-            __builder.AddComponentParameter(10, "NoHeader", (object?)(System.Nullable<bool>)false);
-            __builder.AddComponentParameter(11, "CloseButton", (object?)(System.Nullable<bool>)true);
-            __builder.AddComponentParameter(12, "Position", (object?)(System.Nullable<global::MudBlazor.DialogPosition>)DialogPosition.Center);
+            __builder.AddComponentParameter(7, "FullWidth", true);
+            __builder.AddComponentParameter(8, "MaxWidth", MaxWidth.Medium);
+            __builder.AddComponentParameter(9, "BackdropClick", false);
+            __builder.AddComponentParameter(10, "NoHeader", false);
+            __builder.AddComponentParameter(11, "CloseButton", true);
+            __builder.AddComponentParameter(12, "Position", DialogPosition.Center);
             __builder.CloseComponent();
             __builder.AddMarkupContent(13, "\r\n");
             __builder.OpenComponent<MudSnackbarProvider>(14);

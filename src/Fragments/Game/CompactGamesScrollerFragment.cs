@@ -26,7 +26,7 @@ namespace QuaroZo.Client.Fragments.Game
                     __builder2.OpenElement(2, "div");
                     __builder2.AddAttribute(3, "class", "mr-3");
                     __builder2.OpenComponent<CompactGameFragment>(4);
-                    __builder2.AddComponentParameter(5, "Game", (object?)game);
+                    __builder2.AddComponentParameter(5, "Game", game);
                     __builder2.CloseComponent();
                     __builder2.CloseElement();
                 }

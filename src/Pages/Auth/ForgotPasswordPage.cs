@@ -79,19 +79,19 @@ namespace QuaroZo.Client.Pages.Auth
         void OnLoginClick()
         {
             // Relative URI, resolved against the app's base address rather than the current path.
-            Navigation.NavigateTo($"login", false, false);
+            Navigation.NavigateTo("login", false, false);
         }
 
         void OnContinueClick()
         {
-            Navigation.NavigateTo($"recover", false, false);
+            Navigation.NavigateTo("recover", false, false);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<PageTitle>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(title =>
-                title.AddContent(2, $"{$"Account Password Reset"} | IXVOVEL for Board Games")));
+                title.AddContent(2, "Account Password Reset | IXVOVEL for Board Games")));
             builder.CloseComponent();
 
             builder.OpenComponent<EditForm>(3);

@@ -42,7 +42,7 @@ namespace QuaroZo.Client.Pages.Boardgames
             // renders; reusing or reordering them across branches breaks that matching.
             builder.OpenComponent<PageTitle>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(title =>
-                title.AddContent(2, $"{$"404 Not Found"} | IXVOVEL for Board Games")));
+                title.AddContent(2, "404 Not Found | IXVOVEL for Board Games")));
             builder.CloseComponent();
 
             builder.OpenComponent<HeadContent>(3);

@@ -292,7 +292,7 @@ namespace QuaroZo.Client.Pages.Collections
             // A null alias falls back to the field title. Two columns may share an alias, such as
             // "Players ↓", and then show identical headers.
             builder.AddAttribute(3, "Title", column.Alias ?? column.Title);
-            builder.AddAttribute(4, "Hideable", (bool?)true);
+            builder.AddAttribute(4, "Hideable", true);
             if (filterable != null)
             {
                 builder.AddAttribute(5, "Filterable", filterable);

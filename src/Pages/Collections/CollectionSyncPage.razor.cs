@@ -590,10 +590,8 @@ public class CollectionSyncPage : ComponentBase
         {
             td.OpenComponent<MudChip<string>>(0);
             td.AddComponentParameter(1, "Icon", icon);
-            // The nullable casts match the nullable parameter types of MudChip, because
-            // AddComponentParameter passes the value as an object.
-            td.AddComponentParameter(2, "Size", (Size?)Size.Small);
-            td.AddComponentParameter(3, "Color", (Color?)color);
+            td.AddComponentParameter(2, "Size", Size.Small);
+            td.AddComponentParameter(3, "Color", color);
             td.AddAttribute(4, "ChildContent", (RenderFragment)(chip => chip.AddContent(0, text)));
             td.CloseComponent();
         }));

@@ -97,12 +97,10 @@ public static class GlobalTheme
     /// </summary>
     private static LayoutProperties IxvovelLayoutProperties()
     {
-        var lp = new LayoutProperties()
+        return new LayoutProperties()
         {
             DefaultBorderRadius = "2px"
         };
-
-        return lp;
     }
 
     /// <summary>

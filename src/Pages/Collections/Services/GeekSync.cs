@@ -235,7 +235,7 @@ public class GeekSync
 
             if (ixvovelData.Count == 0)
             {
-                await SetSatusForTask(message: $"You don't have any games in your collection on Kallax. Let's change that.");
+                await SetSatusForTask(message: "You don't have any games in your collection on Kallax. Let's change that.");
             }
             else
             {
@@ -315,7 +315,7 @@ public class GeekSync
             {
                 if (unchangedCount == 0)
                 {
-                    proceed = SetSatusForTaskWarning($"Found no changes.");
+                    proceed = SetSatusForTaskWarning("Found no changes.");
                 }
                 else
                 {
@@ -374,24 +374,23 @@ public class GeekSync
             Message = "Sad to see those games go. Ohh well, room for more."
         });
 
-        var statusTracker = list;
         _ = Task.Run(async () =>
         {
             try
             {
-                await ResolveChanges(statusTracker, diff, onStateChange, onComplete);
+                await ResolveChanges(list, diff, onStateChange, onComplete);
             }
             catch (Exception e)
             {
                 // The step under way when a call fails shows the error, and the run ends there.
-                var step = statusTracker.First(s => s.Running);
+                var step = list.First(s => s.Running);
                 step.Running = false;
                 step.Severity = Severity.Error;
                 step.Message = e.Message;
                 onStateChange();
             }
         });
-        return statusTracker;
+        return list;
     }
 
     public async Task ResolveChanges(List<StepStatus> statusTracker, Differences diff, Action onStateChanged, Action onComplete)
