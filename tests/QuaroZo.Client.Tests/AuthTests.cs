@@ -43,8 +43,10 @@ public class AuthTests
     {
         var services = new Services();
         await services.Get<IAuthService>().LoginAsync("bob", "bob-password");
-        await Services.Until(() => Task.FromResult(AppState.IsAuthenticated));
-        Assert.NotNull(await services.Get<IAccountAppState>().Settings());
+        // The account state's own fetch after sign-in has to end before the logout, or its late
+        // reply would fill the settings in again.
+        var account = services.Get<AccountAppState>();
+        await Services.Until(() => Task.FromResult(account.settings != null));
 
         await services.Get<IAuthService>().LogoutAsync();
 
