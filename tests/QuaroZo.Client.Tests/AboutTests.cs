@@ -1,7 +1,7 @@
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 1: the about page, and joining from it.
+/// The about page, and joining from it.
 /// </summary>
 public class AboutTests(Stack stack) : BrowserTest(stack)
 {

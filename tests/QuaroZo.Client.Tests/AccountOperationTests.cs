@@ -6,7 +6,7 @@ using QuaroZo.Client.Auth;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 14: registering and recovering an account.
+/// Registering and recovering an account.
 /// </summary>
 [Collection(nameof(Stack))]
 public class AccountOperationTests(Stack stack)

@@ -8,7 +8,7 @@ using QuaroZo.Client.Auth;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 5 through the services: signing in and out, and getting access tokens.
+/// Signing in and out through the services, and getting access tokens.
 /// </summary>
 [Collection(nameof(Stack))]
 public class AuthTests

@@ -8,7 +8,7 @@ using QuaroZo.Client.Utils;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 17: the browser utilities as the start registers them.
+/// The browser utilities as the start registers them.
 /// </summary>
 [Collection(nameof(Stack))]
 public class BrowserUtilityTests

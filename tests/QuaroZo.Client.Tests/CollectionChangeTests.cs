@@ -8,7 +8,7 @@ using QuaroZo.Client.DataStores;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 13: changes to the own collection.
+/// Changes to the own collection.
 /// </summary>
 [Collection(nameof(Stack))]
 public class CollectionChangeTests

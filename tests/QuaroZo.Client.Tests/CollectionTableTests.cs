@@ -3,7 +3,7 @@ using OpenQA.Selenium;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 7: the collection table with its settings, download and fullscreen.
+/// The collection table with its settings, download and fullscreen.
 /// </summary>
 public class CollectionTableTests(Stack stack) : BrowserTest(stack)
 {

@@ -6,7 +6,7 @@ using QuaroZo.Client.DataStores;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 15: the stores of each stored type, and their cache.
+/// The stores of each stored type, and their cache.
 /// </summary>
 [Collection(nameof(Stack))]
 public class DataStoreTests

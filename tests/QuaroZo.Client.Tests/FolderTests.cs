@@ -10,7 +10,7 @@ using QuaroZo.Client.Pages.Collections.Components;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 12: folders of the own collection.
+/// Folders of the own collection.
 /// </summary>
 [Collection(nameof(Stack))]
 public class FolderTests

@@ -1,7 +1,7 @@
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 4: asking for a password reset by username or by e-mail.
+/// Asking for a password reset by username or by e-mail.
 /// </summary>
 public class ForgotPasswordTests(Stack stack) : BrowserTest(stack)
 {

@@ -8,7 +8,7 @@ using QuaroZo.Client.Fragments.Utility;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 16: game cards and the layout fragments.
+/// Game cards and the layout fragments.
 /// </summary>
 public class FragmentTests : BunitContext
 {

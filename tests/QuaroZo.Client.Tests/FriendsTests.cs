@@ -5,7 +5,7 @@ using QuaroZo.Client.AppStates;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 11: friends, requests and the user search.
+/// Friends, requests and the user search.
 /// </summary>
 [Collection(nameof(Stack))]
 public class FriendsTests

@@ -8,7 +8,7 @@ using QuaroZo.Client.Pages.Collections.Services;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 8: importing a BoardGameGeek collection export, through the stand-in proxy.
+/// Importing a BoardGameGeek collection export, through the stand-in proxy.
 /// </summary>
 public class GeekImportTests(Stack stack) : BrowserTest(stack)
 {

@@ -5,7 +5,7 @@ using QuaroZo.Client.AppServices.Search;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 18: log entries of every category reach the ProtoLogger.
+/// Log entries of every category reach the ProtoLogger.
 /// </summary>
 public class LoggingTests
 {

@@ -4,7 +4,7 @@ using Kallax.Shared.Model;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 6: the bar and the drawer of the main layout.
+/// The bar and the drawer of the main layout.
 /// </summary>
 public class MainLayoutTests(Stack stack) : BrowserTest(stack)
 {

@@ -7,7 +7,7 @@ using QuaroZo.Client.Pages.Boardgames;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 3: the board game 404 page.
+/// The board game 404 page.
 /// </summary>
 public class NotFoundTests(Stack stack) : BrowserTest(stack)
 {

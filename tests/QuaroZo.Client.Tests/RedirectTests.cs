@@ -3,7 +3,7 @@ using OpenQA.Selenium;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 2: addresses the router doesn't match go to the external app site.
+/// Addresses the router doesn't match go to the external app site.
 /// </summary>
 public class RedirectTests(Stack stack) : BrowserTest(stack)
 {

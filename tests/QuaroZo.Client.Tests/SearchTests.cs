@@ -7,7 +7,7 @@ using QuaroZo.Client.DataStores;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 10: searching games in collections and in the open.
+/// Searching games in collections and in the open.
 /// </summary>
 [Collection(nameof(Stack))]
 public class SearchTests

@@ -1,7 +1,7 @@
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 5 in the browser: starting with an identity stored under "ixvovel-auth".
+/// Starting in the browser with an identity stored under "ixvovel-auth".
 /// </summary>
 public class SessionTests(Stack stack) : BrowserTest(stack)
 {

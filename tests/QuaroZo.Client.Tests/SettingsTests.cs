@@ -4,7 +4,7 @@ using QuaroZo.Client.AppStates;
 namespace QuaroZo.Client.Tests;
 
 /// <summary>
-/// Job 9: the account settings page, each test with a new account.
+/// The account settings page, each test with a new account.
 /// </summary>
 public class SettingsTests(Stack stack) : BrowserTest(stack)
 {
