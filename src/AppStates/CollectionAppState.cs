@@ -131,11 +131,11 @@ public class CollectionAppState : AppState, ICollectionAppState
 
             instanceCache.Add(reply.Instances);
 
-            var entites = (await gameEntityStore.Get(reply.Instances))
+            var entities = (await gameEntityStore.Get(reply.Instances))
                 .ToList();
 
-            this._games.AddRange(entites);
-            foreach (var e in entites)
+            this._games.AddRange(entities);
+            foreach (var e in entities)
             {
                 this._ownedMetas.Add(e.Meta.Ref);
             }
@@ -150,7 +150,7 @@ public class CollectionAppState : AppState, ICollectionAppState
                 Ref = _collection.Ref,
                 Games =
                 {
-                    this._collection.Games.Concat(entites.Select(e => new GameInstanceRef
+                    this._collection.Games.Concat(entities.Select(e => new GameInstanceRef
                     {
                         Owner = owner,
                         MetaRef = e.Meta.Ref,
@@ -163,9 +163,9 @@ public class CollectionAppState : AppState, ICollectionAppState
             collectionCache.Add(this._collection);
 
 
-            AddedNotification(entites);
+            AddedNotification(entities);
 
-            return entites;
+            return entities;
         }
         catch (Grpc.Core.RpcException ex)
         {
@@ -206,11 +206,11 @@ public class CollectionAppState : AppState, ICollectionAppState
             instanceCache.Add(reply.Instances);
 
             //Get entities via single point of entrance
-            var entites = (await gameEntityStore.Get(reply.Instances)).ToList();
+            var entities = (await gameEntityStore.Get(reply.Instances)).ToList();
 
-            this._games.AddRange(entites);
+            this._games.AddRange(entities);
 
-            foreach (var e in entites)
+            foreach (var e in entities)
             {
                 this._ownedMetas.Add(e.Meta.Ref);
             }
@@ -220,7 +220,7 @@ public class CollectionAppState : AppState, ICollectionAppState
             var owner = new OwnerRef { UserRef = user.Ref };
             // The sequence is lazy, so the user's owner and each entity's fields are read when
             // AddRange enumerates it.
-            var gameRefs = entites.Select(e => new GameInstanceRef
+            var gameRefs = entities.Select(e => new GameInstanceRef
             {
                 Owner = owner,
                 MetaRef = e.Meta.Ref,
@@ -231,9 +231,9 @@ public class CollectionAppState : AppState, ICollectionAppState
             this._collection.Games.AddRange(gameRefs);
 
             collectionCache.Add(this._collection);
-            AddedNotification(entites);
+            AddedNotification(entities);
 
-            return entites;
+            return entities;
         }
         catch (Grpc.Core.RpcException ex)
         {

@@ -79,17 +79,17 @@ public class GeekSync
 
         // Each wrapper reads taskIndex when it is called, so a status always lands on the step
         // that is current at that moment.
-        async Task<bool> SetSatusForTask(Severity severity = Severity.Success, string? message = null) { return await SetSatusForTaskWrapped(severity, message, taskIndex); }
+        async Task<bool> SetStatusForTask(Severity severity = Severity.Success, string? message = null) { return await SetStatusForTaskWrapped(severity, message, taskIndex); }
 
-        bool SetSatusForTaskError(string message) { return SetSatusForTaskWrappedComplete(Severity.Error, message, taskIndex); }
-        bool SetSatusForTaskWarning(string message) { return SetSatusForTaskWrappedComplete(Severity.Warning, message, taskIndex); }
-        bool SetSatusForTaskInfo(string message) { return SetSatusForTaskWrappedComplete(Severity.Info, message, taskIndex); }
-        void SetStatusForTaskRunning(string message) { SetSatusForTaskWrappedRunning(message, taskIndex); }
+        bool SetStatusForTaskError(string message) { return SetStatusForTaskWrappedComplete(Severity.Error, message, taskIndex); }
+        bool SetStatusForTaskWarning(string message) { return SetStatusForTaskWrappedComplete(Severity.Warning, message, taskIndex); }
+        bool SetStatusForTaskInfo(string message) { return SetStatusForTaskWrappedComplete(Severity.Info, message, taskIndex); }
+        void SetStatusForTaskRunning(string message) { SetStatusForTaskWrappedRunning(message, taskIndex); }
 
         // Marks a step finished and moves on to the next one. It waits out the shared minimum
         // delay, so consecutive steps appear at least minimumLoadTime apart. It always returns
         // true.
-        async Task<bool> SetSatusForTaskWrapped(Severity severity, string? message, int taskId)
+        async Task<bool> SetStatusForTaskWrapped(Severity severity, string? message, int taskId)
         {
             var task = statusTracker[taskId];
 
@@ -115,7 +115,7 @@ public class GeekSync
             return true;
         }
 
-        void SetSatusForTaskWrappedRunning(string message, int taskId)
+        void SetStatusForTaskWrappedRunning(string message, int taskId)
         {
             var task = statusTracker[taskId];
 
@@ -128,7 +128,7 @@ public class GeekSync
 
         // This is for terminal outcomes. taskIndex is not advanced, and it always returns false,
         // so callers can use the result as "do not proceed".
-        bool SetSatusForTaskWrappedComplete(Severity severity, string message, int taskId)
+        bool SetStatusForTaskWrappedComplete(Severity severity, string message, int taskId)
         {
             var task = statusTracker[taskId];
 
@@ -175,14 +175,14 @@ public class GeekSync
                     }
                     else if (result.status == GeekStatus.NotFound)
                     {
-                        SetSatusForTaskError($"BoardGameGeek could not find '{username}'");
+                        SetStatusForTaskError($"BoardGameGeek could not find '{username}'");
 
                         onComplete(null);
                         return;
                     }
                     else if (result.status == GeekStatus.UnknownError)
                     {
-                        SetSatusForTaskError("Unexpected error. Possibly a connection issue.");
+                        SetStatusForTaskError("Unexpected error. Possibly a connection issue.");
 
                         onComplete(null);
                         return;
@@ -191,14 +191,14 @@ public class GeekSync
                     // handle retries
                     var delay = baseTimeout * (int)Math.Pow(2, attempt);
 
-                    SetSatusForTaskWarning($"[{attempt + 1}/{maxAttempts}] BoardGameGeek is still processing your request, will try again in {delay} seconds...");
+                    SetStatusForTaskWarning($"[{attempt + 1}/{maxAttempts}] BoardGameGeek is still processing your request, will try again in {delay} seconds...");
 
                     await Task.Delay(TimeSpan.FromSeconds(delay));
                 }
             }
             catch (Exception ex)
             {
-                SetSatusForTaskError(ex.Message);
+                SetStatusForTaskError(ex.Message);
                 onComplete(null);
                 return;
             }
@@ -206,7 +206,7 @@ public class GeekSync
             // some form of timeout
             if (bggData == null)
             {
-                SetSatusForTaskError("BoardGameGeek.com is taking longer than usual to prepare your export.<br/>Their servers might be overloaded, or the collection you're requesting is larger than usual. Try again later.");
+                SetStatusForTaskError("BoardGameGeek.com is taking longer than usual to prepare your export.<br/>Their servers might be overloaded, or the collection you're requesting is larger than usual. Try again later.");
                 onComplete(null);
                 return;
             }
@@ -215,27 +215,27 @@ public class GeekSync
             // fetched.
             if (bggData.Totalitems == 0)
             {
-                SetSatusForTaskWarning($"The collection of '{username}' did not contain any items. Nothing to import.");
+                SetStatusForTaskWarning($"The collection of '{username}' did not contain any items. Nothing to import.");
 
                 onComplete(null);
                 return;
             }
 
-            await SetSatusForTask(message: $"Found {bggData?.Totalitems} items in the collection of '{username}' on BoardGameGeek");
+            await SetStatusForTask(message: $"Found {bggData?.Totalitems} items in the collection of '{username}' on BoardGameGeek");
             onStateChanged();
 
             var ixvovelData = await collectionAppState.Instances();
 
             if (ixvovelData == null)
             {
-                SetSatusForTaskError("Could not download your collection. Check connection and try again.");
+                SetStatusForTaskError("Could not download your collection. Check connection and try again.");
                 onComplete(null);
                 return;
             }
 
             if (ixvovelData.Count == 0)
             {
-                await SetSatusForTask(message: "You don't have any games in your collection on Kallax. Let's change that.");
+                await SetStatusForTask(message: "You don't have any games in your collection on Kallax. Let's change that.");
             }
             else
             {
@@ -244,11 +244,11 @@ public class GeekSync
 
                 if (bggGames != 0)
                 {
-                    await SetSatusForTask(message: $"Found {bggGames} previously imported game(s)");
+                    await SetStatusForTask(message: $"Found {bggGames} previously imported game(s)");
                 }
                 else
                 {
-                    await SetSatusForTask(message: $"Found {ixvovelGames} games added directly to Kallax. They will not be affected.");
+                    await SetStatusForTask(message: $"Found {ixvovelGames} games added directly to Kallax. They will not be affected.");
                 }
             }
 
@@ -291,14 +291,14 @@ public class GeekSync
             // Count 1 means only the header line was added, so there is nothing to report.
             if (additionalInfoList.Count == 1)
             {
-                await SetSatusForTask(message: "Everything looks great. Easy peasy!");
+                await SetStatusForTask(message: "Everything looks great. Easy peasy!");
             }
             else
             {
                 if (affectedLegacyGames != 0)
-                    await SetSatusForTask(Severity.Warning, string.Join("<br/>", additionalInfoList));
+                    await SetStatusForTask(Severity.Warning, string.Join("<br/>", additionalInfoList));
                 else
-                    await SetSatusForTask(Severity.Info, string.Join("<br/>", additionalInfoList));
+                    await SetStatusForTask(Severity.Info, string.Join("<br/>", additionalInfoList));
             }
 
             var differences = Compare(ixvovelData, bggData);
@@ -315,21 +315,21 @@ public class GeekSync
             {
                 if (unchangedCount == 0)
                 {
-                    proceed = SetSatusForTaskWarning("Found no changes.");
+                    proceed = SetStatusForTaskWarning("Found no changes.");
                 }
                 else
                 {
-                    proceed = SetSatusForTaskInfo($"Found {differences.NoChanges.Count} game(s). Everything is already syncronized.");
+                    proceed = SetStatusForTaskInfo($"Found {differences.NoChanges.Count} game(s). Everything is already syncronized.");
                 }
             }
             else
             {
                 if (deletedCount == 0)
-                    proceed = await SetSatusForTask(message: $"Found {differences.Added.Count} game(s) that can be added to Kallax!");
+                    proceed = await SetStatusForTask(message: $"Found {differences.Added.Count} game(s) that can be added to Kallax!");
                 else if (addedCount == 0)
-                    proceed = await SetSatusForTask(message: $"{differences.Deleted.Count} game(s) have been removed from your BoardGameGeek collection");
+                    proceed = await SetStatusForTask(message: $"{differences.Deleted.Count} game(s) have been removed from your BoardGameGeek collection");
                 else
-                    proceed = await SetSatusForTask(message: $"Found {differences.Added.Count} game(s) to add, {differences.Deleted.Count} game(s) to remove");
+                    proceed = await SetStatusForTask(message: $"Found {differences.Added.Count} game(s) to add, {differences.Deleted.Count} game(s) to remove");
             }
 
             if (!proceed)
@@ -342,7 +342,7 @@ public class GeekSync
         }
         catch (Exception e)
         {
-            SetSatusForTaskError("Something unexpected happened" + e);
+            SetStatusForTaskError("Something unexpected happened" + e);
             onComplete(null);
         }
     }
@@ -400,10 +400,10 @@ public class GeekSync
         // add a delay so its not too fast :)
         var artificialDelayTask = Task.Delay(3);
 
-        async Task<bool> SetSatusForTask(string? message = null, bool skipWait = false) { return await SetSatusForTaskWrapped(Severity.Success, message, taskIndex, skipWait); }
-        async Task<bool> SetSatusForTaskInfo(string? message = null, bool skipWait = false) { return await SetSatusForTaskWrapped(Severity.Info, message, taskIndex, skipWait); }
+        async Task<bool> SetStatusForTask(string? message = null, bool skipWait = false) { return await SetStatusForTaskWrapped(Severity.Success, message, taskIndex, skipWait); }
+        async Task<bool> SetStatusForTaskInfo(string? message = null, bool skipWait = false) { return await SetStatusForTaskWrapped(Severity.Info, message, taskIndex, skipWait); }
 
-        async Task<bool> SetSatusForTaskWrapped(Severity severity, string? message, int taskId, bool skipWait)
+        async Task<bool> SetStatusForTaskWrapped(Severity severity, string? message, int taskId, bool skipWait)
         {
             var task = statusTracker[taskId];
 
@@ -438,11 +438,11 @@ public class GeekSync
         // ImportInstances has already been called, even when the array is empty.
         if (added.Length == 0)
         {
-            await SetSatusForTask("Skipped - no games were added to your collection", true);
+            await SetStatusForTask("Skipped - no games were added to your collection", true);
         }
         else
         {
-            await SetSatusForTask($"{added.Length} game(s) were added to our collection");
+            await SetStatusForTask($"{added.Length} game(s) were added to our collection");
         }
 
         var movedToFolder = new List<Kallax.Shared.Model.GameInstance>();
@@ -466,11 +466,11 @@ public class GeekSync
 
         if (movedToFolder.Count == 0)
         {
-            await SetSatusForTask("Skipped - no games were moved to your wishlist folder", true);
+            await SetStatusForTask("Skipped - no games were moved to your wishlist folder", true);
         }
         else
         {
-            await SetSatusForTaskInfo($"{movedToFolder.Count} newly imported game(s) were moved to your wishlist folder. They do not appear in regular searches.");
+            await SetStatusForTaskInfo($"{movedToFolder.Count} newly imported game(s) were moved to your wishlist folder. They do not appear in regular searches.");
         }
 
 
@@ -482,11 +482,11 @@ public class GeekSync
 
         if (delete.Count == 0)
         {
-            await SetSatusForTask("Skipped - no games were removed from your collection", true);
+            await SetStatusForTask("Skipped - no games were removed from your collection", true);
         }
         else
         {
-            await SetSatusForTask($"{delete.Count} game(s) were removed from your collection");
+            await SetStatusForTask($"{delete.Count} game(s) were removed from your collection");
         }
 
 
